@@ -1,6 +1,6 @@
 using System;
 
-namespace GarbeVel.ECF
+namespace GarbeVel.ECF.Entities
 {
     public class CupomFiscal
     {

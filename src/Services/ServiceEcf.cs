@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using GarbeVel.ECF.config;
+using GarbeVel.ECF.Entities;
 
 namespace GarbeVel.ECF.Services
 {

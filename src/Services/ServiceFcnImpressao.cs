@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using GarbeVel.ECF.config;
+using GarbeVel.ECF.Entities;
 
 namespace GarbeVel.ECF.Services
 {
