@@ -192,6 +192,7 @@ namespace GarbeVel.ECF.Tests
         {
             for (var i = 0; i < 100 && !condicao(); i++)
                 Thread.Sleep(50);
+            Assert.True(condicao());
         }
     }
 
