@@ -117,10 +117,7 @@ namespace ErpWebApi
                 string resposta;
                 try
                 {
-                    lock (this)
-                    {
-                        resposta = Responder(contexto.Request.Url.AbsolutePath.Substring(_caminho.Length), contexto.Request.QueryString);
-                    }
+                    resposta = Responder(contexto.Request.Url.AbsolutePath.Substring(_caminho.Length), contexto.Request.QueryString);
                     contexto.Response.StatusCode = resposta == null ? 404 : 200;
                 }
                 catch (Exception e)
@@ -140,7 +137,7 @@ namespace ErpWebApi
         /// <summary>
         /// Responde a uma ação com o seu JSON, ou null quando a ação não existe.
         /// </summary>
-        public string Responder(string acao, NameValueCollection parametros)
+        private string Responder(string acao, NameValueCollection parametros)
         {
             var equipamento = parametros["equipamento"];
             var cupons = Dados.Cupons.Where(c => c.NumEquipamento == equipamento).ToList();
