@@ -85,15 +85,19 @@ namespace GarbeVel.ECF
             }
             finally
             {
-                dgItens.DataSource = _serviceEcf.GetCuponsDia();  
-                dgItens.Columns["IdNotaFiscal"].Visible = false;
-                dgItens.Columns["NumEquipamento"].Visible = false;
-                dgItens.Columns["DataHoraCriacao"].Visible = false;
-                dgItens.Columns["FormaPagto"].Visible = false;
-                dgItens.Columns["SimplesNacional"].Visible = false;
-                dgItens.Columns["ObsImpostoConsumidor"].Visible = false;
-                
-                dgItens.Refresh();
+                try
+                {
+                    dgItens.DataSource = _serviceEcf.GetCuponsDia();  
+                    dgItens.Columns["IdNotaFiscal"].Visible = false;
+                    dgItens.Columns["NumEquipamento"].Visible = false;
+                    dgItens.Columns["DataHoraCriacao"].Visible = false;
+                    dgItens.Columns["FormaPagto"].Visible = false;
+                    dgItens.Columns["SimplesNacional"].Visible = false;
+                    dgItens.Columns["ObsImpostoConsumidor"].Visible = false;
+                    
+                    dgItens.Refresh();
+                }
+                catch (Exception) { }
                 timer1.Enabled = true;
             }
         }

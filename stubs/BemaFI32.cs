@@ -34,9 +34,10 @@ namespace GarbeVel.ECF
         };
 
         // Configuração do equipamento: número de série e as alíquotas de ICMS programadas na
-        // intervenção técnica (16 posições, "0000" nas livres). II, NN e FF ficam nas posições 16 a 18.
+        // intervenção técnica (16 posições na ordem em que foram programadas, "0000" nas livres). II, NN
+        // e FF ficam nas posições 16 a 18.
         private const string NumeroSerie = "BE0912SC5600123";
-        private static readonly string[] _aliquotas = "0700,1200,1800,2500,0000,0000,0000,0000,0000,0000,0000,0000,0000,0000,0000,0000".Split(',');
+        private static readonly string[] _aliquotas = "1800,1200,0700,2500,0000,0000,0000,0000,0000,0000,0000,0000,0000,0000,0000,0000".Split(',');
         private static readonly bool[] _aliquotasIss = new bool[16];
         private static readonly List<string> _formasPagamento = new List<string>();
 

@@ -34,12 +34,12 @@ namespace GarbeVel.ECF.Services
             var url = string.Format("{0}autentica?empresa={1}&conexao={2}&usuario={3}&senha={4}", _config.ParametrosAutenticacao.CaminhoWebAPi, 
                 _config.ParametrosAutenticacao.Empresa,
                 _config.ParametrosAutenticacao.Conexao,
-                _config.ParametrosAutenticacao.Usuario,
-                _config.ParametrosAutenticacao.Senha);
+                Uri.EscapeDataString(_config.ParametrosAutenticacao.Usuario),
+                Uri.EscapeDataString(_config.ParametrosAutenticacao.Senha));
 
             using (var response = _client.GetAsync(url))
             {
-                if(response.Result.StatusCode == System.Net.HttpStatusCode.NotFound)
+                if(!response.Result.IsSuccessStatusCode)
                 {
                     MessageBox.Show("Falha na conexão com o WebHost. Verifique se o host web está funcionando. Caminho: " + _config.ParametrosAutenticacao.CaminhoWebAPi, "Atenção", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
                     return false;
@@ -65,7 +65,7 @@ namespace GarbeVel.ECF.Services
 
                 //Tratamento na deserialização do json
                 var ds = (DataTable)JsonConvert.DeserializeObject(result.Result, typeof(DataTable));
-                if (ds.Rows.Count > 0)
+                if (ds != null && ds.Rows.Count > 0)
                 {
                     foreach (var row in ds.Rows.Cast<DataRow>().Where(r => _funcoesImpressao.ProgramaFormaPagamento(Convert.ToString(r["Descricao"]))))
                     {
@@ -100,22 +100,23 @@ namespace GarbeVel.ECF.Services
                 if (result == null) return;
                 var cuponsCancelar = (List<CupomFiscal>)JsonConvert.DeserializeObject(result.Result, typeof(List<CupomFiscal>));
 
-                if (cuponsCancelar.Count <= 0) return;
+                if (cuponsCancelar == null || cuponsCancelar.Count <= 0) return;
 
                 foreach (var cupomFiscal in cuponsCancelar)
                 {
                     var ultimoCupomEmitido = _funcoesImpressao.GetNumeroUltimoCupom();
                     if (ultimoCupomEmitido.Equals(cupomFiscal.NumCupom))
                     {
-                        using (var setCupomCancelado = _client.GetAsync(_config.ParametrosAutenticacao.CaminhoWebAPi + "setCupomCancelado?idNotaFiscal=" + cupomFiscal.IdNotaFiscal +
-                            "&equipamento=" + _config.ParametrosImpressao.Equipamento))
-                        {
-                            var setRetCan = setCupomCancelado.Result.Content.ReadAsStringAsync();
-                        }
-
                         var existeErro = ExisteErro(cupomFiscal.IdNotaFiscal, _funcoesImpressao.SetUltimoCupomCancelado(), true, false);
                         if (!existeErro)
+                        {
+                            using (var setCupomCancelado = _client.GetAsync(_config.ParametrosAutenticacao.CaminhoWebAPi + "setCupomCancelado?idNotaFiscal=" + cupomFiscal.IdNotaFiscal +
+                                "&equipamento=" + _config.ParametrosImpressao.Equipamento))
+                            {
+                                var setRetCan = setCupomCancelado.Result.Content.ReadAsStringAsync();
+                            }
                             tray.ShowBalloonTip(500, "Monitor ECF", String.Format("Cupom para a NF {0} cancelado com sucesso !", cupomFiscal.IdNotaFiscal), ToolTipIcon.Info);
+                        }
                     }
                     else
                     {
@@ -144,10 +145,10 @@ namespace GarbeVel.ECF.Services
 
             if (!cupomInvalido) //Apenas neste caso o status do Cupom muda para ERRO
                 _client.GetAsync(_config.ParametrosAutenticacao.CaminhoWebAPi + "setMensagemCupomFiscal?idNotaFiscal=" + idNotaFiscal +
-                    "&equipamento=" + _config.ParametrosImpressao.Equipamento + "&erro=" + erro);
+                    "&equipamento=" + _config.ParametrosImpressao.Equipamento + "&erro=" + Uri.EscapeDataString(erro));
             else
                 _client.GetAsync(_config.ParametrosAutenticacao.CaminhoWebAPi + "setCupomErroValidacao?idNotaFiscal=" + idNotaFiscal +
-                    "&equipamento=" + _config.ParametrosImpressao.Equipamento + "&erro=" + erro);
+                    "&equipamento=" + _config.ParametrosImpressao.Equipamento + "&erro=" + Uri.EscapeDataString(erro));
 
             if(cancelarCupom)
                 _funcoesImpressao.SetUltimoCupomCancelado();
@@ -174,7 +175,7 @@ namespace GarbeVel.ECF.Services
                 {
                     var json = retItemsCupom.Result.Content.ReadAsStringAsync();
                     var itensCupom = (List<ItemCupomFiscal>)JsonConvert.DeserializeObject(json.Result, typeof(List<ItemCupomFiscal>));
-                    if (itensCupom.Count <= 0) return;
+                    if (itensCupom == null || itensCupom.Count <= 0) return;
                     
                     //Verifica se existem cupons pendentes e abre um cupom - Ultimo Cupom
                     var existeErro =  ExisteErro(cupom.First().IdNotaFiscal, 
@@ -386,7 +387,8 @@ namespace GarbeVel.ECF.Services
 
                     //Retorna o Valor do DataEntryId caso seja >=0 (Sucesso) e PercorreMatriz. Caso seja <0 (Falha)
                     var acumuloDiarioEcfId = (int)JsonConvert.DeserializeObject(result.Result, typeof(int));
-                    
+                    if (acumuloDiarioEcfId < 0) return;
+
                     foreach (var acumulo in acumuloDiario)
                     {
                         const string aliquota = "setAcumuloEcfAliquota";

@@ -42,9 +42,10 @@ namespace GarbeVel.ECF.Services
             // "1800" becomes 1800 / 100 = 18.00.
             var aliquotaDecimal = Convert.ToDecimal(itemAliquota) / 100;
 
-            // Zero entries (unused rate slots) are dropped. If none remain, aliquotas[0] below
-            // throws.
-            var aliquotas = _aliquotasImpressora.Where(a => Convert.ToDecimal(a) > 0).Select(a => Convert.ToDecimal(a) / 100).ToList();
+            // Zero entries (unused rate slots) are dropped and the rest sorted ascending, as the
+            // printer keeps rates in the order they were registered. If none remain, aliquotas[0]
+            // below throws.
+            var aliquotas = _aliquotasImpressora.Where(a => Convert.ToDecimal(a) > 0).Select(a => Convert.ToDecimal(a) / 100).OrderBy(a => a).ToList();
 
             // Largest printer rate not above the item rate. When none exists, the smallest printer
             // rate is used.
@@ -412,11 +413,7 @@ namespace GarbeVel.ECF.Services
             _retorno = BemaFI32.Bematech_FI_ValorFormaPagamento(formaPagto, ref pValor);
             BemaFI32.Analisa_iRetorno(_retorno);
 
-            // A comma is inserted before the last three of the 15 characters before parsing, and
-            // the result is then also divided by 100. Parsing depends on the current culture's
-            // decimal separator.
-            pValor = pValor.Insert(12, ",");
-
+            // The driver returns the value in cents.
             return Convert.ToDouble(pValor) / 100;
         }
 

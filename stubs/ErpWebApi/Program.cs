@@ -180,6 +180,8 @@ namespace ErpWebApi
                 case "getUltimoCupomAcumulo":
                     return Json(cupons.Where(c => c.NumCupom.HasValue && c.DataHoraEmissao < DateTime.Today).Select(c => c.NumCupom.Value).DefaultIfEmpty(-1).Max());
                 case "setAcumuloEcf":
+                    // Um acúmulo por equipamento e data de movimento: gravar outro falha com -1.
+                    if (Acumulos.Any(a => a["equipamento"] == equipamento && a["dataMovimento"] == parametros["dataMovimento"])) return Json(-1);
                     Acumulos.Add(new NameValueCollection(parametros));
                     return Json(Acumulos.Count);
                 case "setAcumuloEcfAliquota":

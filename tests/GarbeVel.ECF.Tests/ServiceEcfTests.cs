@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using ErpWebApi;
@@ -56,6 +58,23 @@ namespace GarbeVel.ECF.Tests
         public void AutenticaNoErp()
         {
             Assert.True(_servico.AutenticaUsuario());
+
+            var config = Path.Combine(Path.GetDirectoryName(typeof(ServiceEcf).Assembly.Location), "Configs", "Config.xml");
+            var original = File.ReadAllText(config);
+            File.WriteAllText(config, original.Replace("<Senha>caixa123</Senha>", "<Senha>caixa&amp;1+2#3</Senha>"));
+            ServiceEcf servico;
+            try
+            {
+                servico = new ServiceEcf();
+            }
+            finally
+            {
+                File.WriteAllText(config, original);
+            }
+            _erp.Dados.Usuario.Senha = "caixa&1+2#3";
+            var autenticou = false;
+            ResponderMensagens(() => autenticou = servico.AutenticaUsuario());
+            Assert.True(autenticou);
         }
 
         [Fact]
@@ -72,6 +91,8 @@ namespace GarbeVel.ECF.Tests
         [Fact]
         public void ImprimeOProximoCupomComAliquotaAproximadaEODescontoAteOTotalDaNota()
         {
+            var valorDinheiro = ValorFormaPagtoEmReais("Dinheiro");
+
             var saida = Capturar(() => _servico.ImprimirProximoCupom(ref _tray));
 
             var cupom = Cupom(1010);
@@ -80,6 +101,7 @@ namespace GarbeVel.ECF.Tests
             Assert.Matches(@"QUEIJO MUSSARELA .* 1800 ", saida);
             Assert.Matches(@"DESCONTO SUBTOTAL\s+-0[.,]03", saida);
             Assert.Matches(@"TOTAL R\$\s+94[.,]90", saida);
+            Assert.Equal(94.90, ValorFormaPagtoEmReais("Dinheiro") - valorDinheiro, 2);
         }
 
         [Fact]
@@ -105,6 +127,28 @@ namespace GarbeVel.ECF.Tests
             Assert.Equal(ServidorErp.Cancelado, Cupom(1010).StatusImpCupom);
             Assert.Contains("COO do cupom cancelado: " + NumeroCupom().ToString("000000"), saida);
             Assert.Equal(ServidorErp.ErroCancelamento, Cupom(1002).StatusImpCupom);
+
+            Cupom(1010).StatusImpCupom = ServidorErp.CancelamentoSolicitado;
+            saida = Capturar(() => ResponderMensagens(() => _servico.CancelarCupons(ref _tray)));
+
+            Assert.DoesNotContain("setCupomCancelado", saida);
+            Esperar(() => Cupom(1010).StatusImpCupom == ServidorErp.ErroValidacao);
+        }
+
+        [Fact]
+        public void OMonitorSegueConsultandoOErpDepoisDeUmaFalha()
+        {
+            using (var monitor = new frmPrincipal())
+            {
+                monitor.Show();
+                _erp.Parar();
+
+                var tick = typeof(frmPrincipal).GetMethod("timer1_Tick", BindingFlags.NonPublic | BindingFlags.Instance);
+                ResponderMensagens(() => tick.Invoke(monitor, new object[] { null, EventArgs.Empty }));
+
+                var timer = (System.Windows.Forms.Timer)typeof(frmPrincipal).GetField("timer1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(monitor);
+                Assert.True(timer.Enabled);
+            }
         }
 
         [Fact]
@@ -143,9 +187,14 @@ namespace GarbeVel.ECF.Tests
             Assert.Equal(Convert.ToString(NumeroCupom() - 1), acumulo["numCooFinal"]);
             Assert.Equal(Convert.ToString(95.2), acumulo["valorVendaBruta"]);
             var aliquotas = _erp.AcumulosAliquota.Where(a => a["seqAliquotaECF"] == "1").ToDictionary(a => a["aliquota"], a => a["valorVendaBruta"]);
-            Assert.Equal(new[] { "CANC", "DESC", "I", "N", "F", "0700", "1200", "1800", "2500" }, aliquotas.Keys);
+            Assert.Equal(new[] { "CANC", "DESC", "I", "N", "F", "1800", "1200", "0700", "2500" }, aliquotas.Keys);
             Assert.Equal(Convert.ToString(0.3), aliquotas["DESC"]);
             Assert.Equal(Convert.ToString(19.74), aliquotas["F"]);
+
+            var saida = Capturar(() => _servico.GetAcumuloDiario());
+
+            Assert.Contains("setAcumuloEcf?", saida);
+            Assert.DoesNotContain("setAcumuloEcfAliquota", saida);
         }
 
         [Fact]
@@ -186,6 +235,37 @@ namespace GarbeVel.ECF.Tests
                 Console.SetOut(saidaOriginal);
             }
             return saida.ToString();
+        }
+
+        private static double ValorFormaPagtoEmReais(string formaPagto)
+        {
+            var cultura = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("pt-BR");
+            try
+            {
+                return new ServiceFcnImpressao(ETipoImpressora.Bematech).GetValorFormaPagto(formaPagto);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = cultura;
+            }
+        }
+
+        /// <summary>
+        /// Roda a ação fechando, como quem clica em OK, as caixas de mensagem que ela abrir.
+        /// </summary>
+        private static void ResponderMensagens(Action acao)
+        {
+            using (var timer = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (var caixa in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                        caixa.Close();
+                };
+                timer.Start();
+                acao();
+            }
         }
 
         private static void Esperar(Func<bool> condicao)
