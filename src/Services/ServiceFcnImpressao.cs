@@ -49,19 +49,19 @@ namespace GarbeVel.ECF.Services
 
             // Largest printer rate not above the item rate. When none exists, the smallest printer
             // rate is used.
-            var aliquotaCima = aliquotas.LastOrDefault(n => n <= aliquotaDecimal);
-            if (aliquotaCima == 0)
-                aliquotaCima = aliquotas[0];
+            var aliquotaBaixo = aliquotas.LastOrDefault(n => n <= aliquotaDecimal);
+            if (aliquotaBaixo == 0)
+                aliquotaBaixo = aliquotas[0];
 
             // Smallest printer rate not below the item rate. When none exists, the lower neighbour
             // is used.
-            var aliquotaBaixo = aliquotas.FirstOrDefault(n => n >= aliquotaDecimal);
-            if (aliquotaBaixo == 0)
-                aliquotaBaixo = aliquotaCima;
+            var aliquotaCima = aliquotas.FirstOrDefault(n => n >= aliquotaDecimal);
+            if (aliquotaCima == 0)
+                aliquotaCima = aliquotaBaixo;
 
             // A tie goes to the lower rate. With printer rates 12 and 18 and an item at 15, both
             // distances are 3, so the result is "1200".
-            var aliquotaAproximada = (aliquotaBaixo - aliquotaDecimal) < (aliquotaDecimal - aliquotaCima) ? aliquotaBaixo : aliquotaCima;
+            var aliquotaAproximada = (aliquotaCima - aliquotaDecimal) < (aliquotaDecimal - aliquotaBaixo) ? aliquotaCima : aliquotaBaixo;
 
             // 7.5 formats as "7.50", pads to "07.50" and becomes "0750". Both decimal separators
             // are stripped, so the result does not depend on culture.
@@ -246,7 +246,7 @@ namespace GarbeVel.ECF.Services
                 _retorno = BemaFI32.Bematech_FI_DataHoraImpressora(ref pData, ref pHora);
                 // On failure this returns the text "Erro:" plus the code, not a date, so callers
                 // must check for that prefix.
-                if (!_retorno.Equals(1)) return Convert.ToString("Erro:" + _retorno);
+                if (!_retorno.Equals(1)) return "Erro:" + _retorno;
 
                 // The driver returns date and time as six digits each. They are split into pairs,
                 // e.g. "150324" becomes "15/03/24".
@@ -364,13 +364,13 @@ namespace GarbeVel.ECF.Services
         {
             if (_tipoImpressora == ETipoImpressora.Bematech)
             {
-                var GT = new string(' ', 18);
-                _retorno = BemaFI32.Bematech_FI_GrandeTotal(ref GT);
+                var grandeTotal = new string(' ', 18);
+                _retorno = BemaFI32.Bematech_FI_GrandeTotal(ref grandeTotal);
                 BemaFI32.Analisa_iRetorno(_retorno);
 
                 // The driver returns cents without a separator, so "000000000000012345" becomes
                 // 123.45.
-                return Convert.ToDouble(GT) / 100;
+                return Convert.ToDouble(grandeTotal) / 100;
             }
 
             throw new NotImplementedException();
@@ -425,7 +425,7 @@ namespace GarbeVel.ECF.Services
                 var pHoraReducao = new string(' ', 6);
 
                 _retorno = BemaFI32.Bematech_FI_DataHoraReducao(ref pDataReducao, ref pHoraReducao);
-                if (!_retorno.Equals(1)) return Convert.ToString("Erro:" + _retorno);
+                if (!_retorno.Equals(1)) return "Erro:" + _retorno;
 
                 // An all-blank date means there is no reduction yet, and it returns empty instead
                 // of a malformed date.
