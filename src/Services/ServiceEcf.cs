@@ -71,7 +71,7 @@ namespace GarbeVel.ECF.Services
                     {
                         using (var ret = _client.GetAsync(_config.ParametrosAutenticacao.CaminhoWebAPi + "setFormaPagtoCadastrada?idFormaPagto=" + Convert.ToString(row["IdFormaPagto"]) + "&equipamento=" + _config.ParametrosImpressao.Equipamento))
                         {
-                            var ser = ret.Result.Content.ReadAsStringAsync();
+                            ret.Result.Content.ReadAsStringAsync();
 
                             tray.ShowBalloonTip(500, "Monitor ECF", "Forma de Pagamento " + row["Descricao"] + " cadastrada no Equipamento.", ToolTipIcon.Info);
                         }
@@ -113,7 +113,7 @@ namespace GarbeVel.ECF.Services
                             using (var setCupomCancelado = _client.GetAsync(_config.ParametrosAutenticacao.CaminhoWebAPi + "setCupomCancelado?idNotaFiscal=" + cupomFiscal.IdNotaFiscal +
                                 "&equipamento=" + _config.ParametrosImpressao.Equipamento))
                             {
-                                var setRetCan = setCupomCancelado.Result.Content.ReadAsStringAsync();
+                                setCupomCancelado.Result.Content.ReadAsStringAsync();
                             }
                             tray.ShowBalloonTip(500, "Monitor ECF", String.Format("Cupom para a NF {0} cancelado com sucesso !", cupomFiscal.IdNotaFiscal), ToolTipIcon.Info);
                         }
@@ -123,7 +123,7 @@ namespace GarbeVel.ECF.Services
                         using (var setCupomErro = _client.GetAsync(_config.ParametrosAutenticacao.CaminhoWebAPi + "setCupomErroCancelamento?idNotaFiscal=" + cupomFiscal.IdNotaFiscal +
                             "&equipamento=" + _config.ParametrosImpressao.Equipamento))
                         {
-                            var setRetErr = setCupomErro.Result.Content.ReadAsStringAsync();
+                            setCupomErro.Result.Content.ReadAsStringAsync();
                         }
                     }
                 }
@@ -258,7 +258,7 @@ namespace GarbeVel.ECF.Services
                         using (var retImpresso = _client.GetAsync(_config.ParametrosAutenticacao.CaminhoWebAPi + "setCupomImpresso?idNotaFiscal=" + cupom.First().IdNotaFiscal + 
                                                    "&dataHoraEmissao=" + dataHoraEmissao + "&numCupom=" + cupomEmitido + "&equipamento=" + _config.ParametrosImpressao.Equipamento))
                         {
-                            var ser2 = retImpresso.Result.Content.ReadAsStringAsync();
+                            retImpresso.Result.Content.ReadAsStringAsync();
                         }
                         tray.ShowBalloonTip(500, "Monitor ECF", string.Format("Cupom para a NF {0} impresso com sucesso !", cupom.First().IdNotaFiscal), ToolTipIcon.Info);
                     }
@@ -391,9 +391,8 @@ namespace GarbeVel.ECF.Services
 
                     foreach (var acumulo in acumuloDiario)
                     {
-                        const string aliquota = "setAcumuloEcfAliquota";
                         var acumuloInfo = acumulo.Key.Split('|');
-                        var url2 = _config.ParametrosAutenticacao.CaminhoWebAPi + aliquota + "?seqAliquotaECF=" + acumuloDiarioEcfId +
+                        var url2 = _config.ParametrosAutenticacao.CaminhoWebAPi + "setAcumuloEcfAliquota?seqAliquotaECF=" + acumuloDiarioEcfId +
                                                                     "&posicaoAliquota=" + acumuloInfo[1] +
                                                                     "&aliquota=" + acumuloInfo[0] +
                                                                     "&valorVendaBruta=" + Convert.ToString(acumulo.Value) +
