@@ -230,9 +230,9 @@ namespace GarbeVel.ECF.Services
                     //Caso o total do cupom seja maior que o total real
                     var vlrTotalFrag = valorCupom - totalItemsCupom;
 
-                    var excAcAcumulo = vlrTotalFrag > 0.0M ? "A" : "D";
+                    var acrescimoDesconto = vlrTotalFrag > 0.0M ? "A" : "D";
 
-                    var fechaCupom = _funcoesImpressao.FechaCupom(cupom.First().FormaPagto, excAcAcumulo, "$", 
+                    var fechaCupom = _funcoesImpressao.FechaCupom(cupom.First().FormaPagto, acrescimoDesconto, "$", 
                                     String.Format("{0:N2}", Math.Abs(vlrTotalFrag)), String.Format("{0:N2}", Math.Abs(valorCupom)), msgEspecifica);
                     existeErro = ExisteErro(cupom.First().IdNotaFiscal, fechaCupom, true, true);
                     if (existeErro)
@@ -354,21 +354,21 @@ namespace GarbeVel.ECF.Services
                 acumuloDiario.Add("DESC|0", Convert.ToDouble(dadosUltimaReducao[3]) / 100);
                 vendaBrutaTotal += Convert.ToDouble(dadosUltimaReducao[3]) / 100;
                 
-                var contCancelamentos = GetArrayFromString(dadosUltimaReducao[5], 14);
+                var totalizadoresParciais = GetArrayFromString(dadosUltimaReducao[5], 14);
                 
-                acumuloDiario.Add("I|0", Convert.ToDouble(contCancelamentos[16]) / 100);
-                vendaBrutaTotal += Convert.ToDouble(contCancelamentos[16]) / 100;
-                acumuloDiario.Add("N|0", Convert.ToDouble(contCancelamentos[17]) / 100);
-                vendaBrutaTotal += Convert.ToDouble(contCancelamentos[17]) / 100;
-                acumuloDiario.Add("F|0", Convert.ToDouble(contCancelamentos[18]) / 100);
-                vendaBrutaTotal += Convert.ToDouble(contCancelamentos[18]) / 100;
+                acumuloDiario.Add("I|0", Convert.ToDouble(totalizadoresParciais[16]) / 100);
+                vendaBrutaTotal += Convert.ToDouble(totalizadoresParciais[16]) / 100;
+                acumuloDiario.Add("N|0", Convert.ToDouble(totalizadoresParciais[17]) / 100);
+                vendaBrutaTotal += Convert.ToDouble(totalizadoresParciais[17]) / 100;
+                acumuloDiario.Add("F|0", Convert.ToDouble(totalizadoresParciais[18]) / 100);
+                vendaBrutaTotal += Convert.ToDouble(totalizadoresParciais[18]) / 100;
                 
                 //[Aliquotas Programadas no Sistema]
                 for (var j = 0; j < 16; j++)
                 {
                     if (aliquotasProgramadas[j].Equals("0000")) continue;
-                    acumuloDiario.Add(aliquotasProgramadas[j] + "|" + Convert.ToString(j + 1), Convert.ToDouble(contCancelamentos[j]) / 100);
-                    vendaBrutaTotal += Convert.ToDouble(contCancelamentos[j]) / 100;
+                    acumuloDiario.Add(aliquotasProgramadas[j] + "|" + Convert.ToString(j + 1), Convert.ToDouble(totalizadoresParciais[j]) / 100);
+                    vendaBrutaTotal += Convert.ToDouble(totalizadoresParciais[j]) / 100;
                 }
 
                 var url = _config.ParametrosAutenticacao.CaminhoWebAPi + "setAcumuloEcf?dataMovimento=" + ultimaDataReducaoZ +
