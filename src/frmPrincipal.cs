@@ -37,11 +37,8 @@ namespace GarbeVel.ECF
                 timer1.Enabled = true;
             }
 
-            Version ver = Assembly.GetExecutingAssembly().GetName().Version;
-            string sss = ver.ToString();
-
-            string ss = File.GetLastWriteTime(Assembly.GetExecutingAssembly().Location).ToString("dd'/'MM'/'yyyy HH:mm:ss");
-            this.Text = "Cupom Fiscal -> " + ss;
+            string dataCompilacao = File.GetLastWriteTime(Assembly.GetExecutingAssembly().Location).ToString("dd'/'MM'/'yyyy HH:mm:ss");
+            this.Text = "Cupom Fiscal -> " + dataCompilacao;
 
         }
 

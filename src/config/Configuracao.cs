@@ -31,9 +31,8 @@ namespace GarbeVel.ECF.config
                         objConfig = deserializer.Deserialize(reader) as Configuracao;
                         reader.Close();
                     }
-                    catch (Exception e)
+                    catch (Exception)
                     {
-                        var msgErro = e.Message;
                         reader.Close();
                         throw;
                     }
