@@ -23,8 +23,8 @@ namespace GarbeVel.ECF
             this.timer1 = new System.Windows.Forms.Timer(this.components);
             this.navBarControl1 = new DevExpress.XtraNavBar.NavBarControl();
             this.navBarGroup1 = new DevExpress.XtraNavBar.NavBarGroup();
-            this.navBarItem1 = new DevExpress.XtraNavBar.NavBarItem();
-            this.navBarItem2 = new DevExpress.XtraNavBar.NavBarItem();
+            this.nbLeituraX = new DevExpress.XtraNavBar.NavBarItem();
+            this.nbReducaoZ = new DevExpress.XtraNavBar.NavBarItem();
             this.nbAcumuloDiario = new DevExpress.XtraNavBar.NavBarItem();
             this.nbSerieEquipamento = new DevExpress.XtraNavBar.NavBarItem();
             this.navBarGroup2 = new DevExpress.XtraNavBar.NavBarGroup();
@@ -59,8 +59,8 @@ namespace GarbeVel.ECF
             this.navBarGroup1,
             this.navBarGroup2});
             this.navBarControl1.Items.AddRange(new DevExpress.XtraNavBar.NavBarItem[] {
-            this.navBarItem1,
-            this.navBarItem2,
+            this.nbLeituraX,
+            this.nbReducaoZ,
             this.nbAcumuloDiario,
             this.nbSerieEquipamento});
             this.navBarControl1.Location = new System.Drawing.Point(0, 0);
@@ -75,27 +75,27 @@ namespace GarbeVel.ECF
             this.navBarGroup1.Caption = "Relatórios Fiscais";
             this.navBarGroup1.Expanded = true;
             this.navBarGroup1.ItemLinks.AddRange(new DevExpress.XtraNavBar.NavBarItemLink[] {
-            new DevExpress.XtraNavBar.NavBarItemLink(this.navBarItem1),
-            new DevExpress.XtraNavBar.NavBarItemLink(this.navBarItem2),
+            new DevExpress.XtraNavBar.NavBarItemLink(this.nbLeituraX),
+            new DevExpress.XtraNavBar.NavBarItemLink(this.nbReducaoZ),
             new DevExpress.XtraNavBar.NavBarItemLink(this.nbAcumuloDiario),
             new DevExpress.XtraNavBar.NavBarItemLink(this.nbSerieEquipamento)});
             this.navBarGroup1.Name = "navBarGroup1";
             // 
-            // navBarItem1
+            // nbLeituraX
             // 
-            this.navBarItem1.Caption = "Leitura X";
-            this.navBarItem1.LargeImage = global::GarbeVel.ECF.Properties.Resources.note;
-            this.navBarItem1.Name = "navBarItem1";
-            this.navBarItem1.SmallImage = global::GarbeVel.ECF.Properties.Resources.note1;
-            this.navBarItem1.LinkClicked += new DevExpress.XtraNavBar.NavBarLinkEventHandler(this.navBarItem1_LinkClicked);
+            this.nbLeituraX.Caption = "Leitura X";
+            this.nbLeituraX.LargeImage = global::GarbeVel.ECF.Properties.Resources.note;
+            this.nbLeituraX.Name = "nbLeituraX";
+            this.nbLeituraX.SmallImage = global::GarbeVel.ECF.Properties.Resources.note1;
+            this.nbLeituraX.LinkClicked += new DevExpress.XtraNavBar.NavBarLinkEventHandler(this.nbLeituraX_LinkClicked);
             // 
-            // navBarItem2
+            // nbReducaoZ
             // 
-            this.navBarItem2.Caption = "Redução Z";
-            this.navBarItem2.LargeImage = global::GarbeVel.ECF.Properties.Resources.note;
-            this.navBarItem2.Name = "navBarItem2";
-            this.navBarItem2.SmallImage = global::GarbeVel.ECF.Properties.Resources.note1;
-            this.navBarItem2.LinkClicked += new DevExpress.XtraNavBar.NavBarLinkEventHandler(this.navBarItem2_LinkClicked);
+            this.nbReducaoZ.Caption = "Redução Z";
+            this.nbReducaoZ.LargeImage = global::GarbeVel.ECF.Properties.Resources.note;
+            this.nbReducaoZ.Name = "nbReducaoZ";
+            this.nbReducaoZ.SmallImage = global::GarbeVel.ECF.Properties.Resources.note1;
+            this.nbReducaoZ.LinkClicked += new DevExpress.XtraNavBar.NavBarLinkEventHandler(this.nbReducaoZ_LinkClicked);
             // 
             // nbAcumuloDiario
             // 
@@ -262,8 +262,8 @@ namespace GarbeVel.ECF
         private System.Windows.Forms.Timer timer1;
         private DevExpress.XtraNavBar.NavBarControl navBarControl1;
         private DevExpress.XtraNavBar.NavBarGroup navBarGroup1;
-        private DevExpress.XtraNavBar.NavBarItem navBarItem1;
-        private DevExpress.XtraNavBar.NavBarItem navBarItem2;
+        private DevExpress.XtraNavBar.NavBarItem nbLeituraX;
+        private DevExpress.XtraNavBar.NavBarItem nbReducaoZ;
         private DevExpress.XtraNavBar.NavBarGroup navBarGroup2;
         private System.Windows.Forms.SplitContainer splitContainer1;
         private System.Windows.Forms.DataGridView dgItens;
